@@ -45,7 +45,7 @@ namespace War3
                     _j = FilterColor(_j);
                     foreach (var v in GetWts())
                     {
-                        _j = _j.Replace(@"""TRIGSTR_" + v.Key + @"""", v.Value);
+                        _j = _j.Replace(String.Format(@"""TRIGSTR_{0:000}""", int.Parse(v.Key)), v.Value);
                     }
                 }
                 return _j;
@@ -119,7 +119,7 @@ namespace War3
                 Description = BufferToString(buffer, ref index),
                 SuggestedPlayer = BufferToString(buffer, ref index),
             };
-            index += 66;//66
+            index += 65;
             BufferToString(buffer, ref index);
             w3i.LoadingDescription = BufferToString(buffer, ref index);
             w3i.LoadingMainTitle = BufferToString(buffer, ref index);
@@ -192,7 +192,7 @@ namespace War3
             
             File.WriteAllBytes(Application.StartupPath +@"\war3map.j", Encoding.UTF8.GetBytes(buffer));
 
-            buffer = buffer.Replace("\r", "\n");
+            buffer = buffer.Replace("\r\n", "\n").Replace("\r", "\n");
 
             return buffer;
         }
@@ -401,7 +401,7 @@ endfunction";
                 {
 
 
-                    if (password == @"""""")
+                    if (password == "")
                     {
                         PassValue.Add(new PasswordInfo {
                             Password = "隐藏监听代码",
