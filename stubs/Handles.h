@@ -26,6 +26,17 @@ static HANDLE GetHandle(HANDLE *table, int index)
     return (index > 0 && index <= MAX_HANDLES) ? table[index] : NULL;
 }
 
+/* 取出句柄并腾出它的位置 */
+static HANDLE TakeHandle(HANDLE *table, int index)
+{
+    HANDLE handle = GetHandle(table, index);
+    if (handle != NULL)
+    {
+        table[index] = NULL;
+    }
+    return handle;
+}
+
 /* 把 Windows 路径里的 \ 换成 /，用完须 free */
 static char *UnixPath(const char *path)
 {

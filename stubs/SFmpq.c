@@ -26,15 +26,10 @@ int MpqOpenArchiveForUpdate(const char *fileName, DWORD flags, DWORD maximumFile
 }
 
 /* 关闭档案，即写入 */
-int MpqCloseUpdatedArchive(int mpq, DWORD unused)
+int MpqCloseUpdatedArchive(int mpq, int unused)
 {
-    HANDLE handle = GetHandle(archives, mpq);
-    if (handle == NULL)
-    {
-        return 0;
-    }
-    archives[mpq] = NULL;
-    return SFileCloseArchive(handle);
+    HANDLE handle = TakeHandle(archives, mpq);
+    return handle != NULL && SFileCloseArchive(handle);
 }
 
 /* flags 197121 = 替换 0x1 + 压缩 0x200 + 加密 0x10000 + 修正密钥 0x20000；压缩方式 2 = zlib，StormLib 没有压缩级别 */

@@ -8,24 +8,19 @@
 static HANDLE archives[MAX_HANDLES + 1];
 static HANDLE files[MAX_HANDLES + 1];
 
+int Storm_SFileCloseFile(int file);
+int Storm_SFileCloseArchive(int mpq);
+
 /* #262：关闭仍打开的文件与档案 */
 int Storm_SFileDestroy(void)
 {
     for (int i = 1; i <= MAX_HANDLES; i++)
     {
-        if (files[i] != NULL)
-        {
-            SFileCloseFile(files[i]);
-            files[i] = NULL;
-        }
+        Storm_SFileCloseFile(i);
     }
     for (int i = 1; i <= MAX_HANDLES; i++)
     {
-        if (archives[i] != NULL)
-        {
-            SFileCloseArchive(archives[i]);
-            archives[i] = NULL;
-        }
+        Storm_SFileCloseArchive(i);
     }
     return 1;
 }
@@ -47,13 +42,8 @@ int Storm_SFileOpenArchive(const char *fileName, DWORD priority, DWORD flags, in
 /* #252 */
 int Storm_SFileCloseArchive(int mpq)
 {
-    HANDLE handle = GetHandle(archives, mpq);
-    if (handle == NULL)
-    {
-        return 0;
-    }
-    archives[mpq] = NULL;
-    return SFileCloseArchive(handle);
+    HANDLE handle = TakeHandle(archives, mpq);
+    return handle != NULL && SFileCloseArchive(handle);
 }
 
 /* #268 */
@@ -83,13 +73,8 @@ int Storm_SFileReadFile(int file, void *buffer, DWORD toRead, DWORD *read, int o
 /* #253 */
 int Storm_SFileCloseFile(int file)
 {
-    HANDLE handle = GetHandle(files, file);
-    if (handle == NULL)
-    {
-        return 0;
-    }
-    files[file] = NULL;
-    return SFileCloseFile(handle);
+    HANDLE handle = TakeHandle(files, file);
+    return handle != NULL && SFileCloseFile(handle);
 }
 
 /* #289：即 StormLib 的 SFileHasFile */

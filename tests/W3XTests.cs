@@ -20,7 +20,7 @@ namespace War3.Tests
         /// </summary>
         static string Copy(string name = "sample.w3x")
         {
-            string dir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+            string dir = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "maps", Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(dir);
             string path = Path.Combine(dir, name);
             File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, name), path);
