@@ -35,9 +35,10 @@ int MpqCloseUpdatedArchive(int mpq, int unused)
 /* flags 197121 = 替换 0x1 + 压缩 0x200 + 加密 0x10000 + 修正密钥 0x20000；压缩方式 2 = zlib，StormLib 没有压缩级别 */
 int MpqAddFileFromBufferEx(int mpq, const void *buffer, DWORD length, const char *archivedName, DWORD flags, DWORD compressionType, DWORD compressLevel)
 {
+    HANDLE handle = GetHandle(archives, mpq);
     HANDLE file = NULL;
     DWORD fileFlags = (flags & ~MAFA_REPLACE_EXISTING) | ((flags & MAFA_REPLACE_EXISTING) ? MPQ_FILE_REPLACEEXISTING : 0);
-    if (GetHandle(archives, mpq) == NULL || !SFileCreateFile(GetHandle(archives, mpq), archivedName, 0, length, 0, fileFlags, &file))
+    if (handle == NULL || !SFileCreateFile(handle, archivedName, 0, length, 0, fileFlags, &file))
     {
         return 0;
     }

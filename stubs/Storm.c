@@ -49,9 +49,10 @@ int Storm_SFileCloseArchive(int mpq)
 /* #268 */
 int Storm_SFileOpenFileEx(int mpq, const char *fileName, DWORD searchScope, int *file)
 {
+    HANDLE archive = GetHandle(archives, mpq);
     HANDLE handle = NULL;
     *file = 0;
-    if (GetHandle(archives, mpq) != NULL && SFileOpenFileEx(GetHandle(archives, mpq), fileName, searchScope, &handle))
+    if (archive != NULL && SFileOpenFileEx(archive, fileName, searchScope, &handle))
     {
         *file = PutHandle(files, handle);
     }
