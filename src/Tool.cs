@@ -43,15 +43,15 @@ namespace War3
             key = key.CreateSubKey("shell");
             key = key.CreateSubKey("open");
             key = key.CreateSubKey("command");
-            key.SetValue("", System.Windows.Forms.Application.ExecutablePath + " \"%1\"");
+            key.SetValue("", "\"" + System.Windows.Forms.Application.ExecutablePath + "\" \"%1\"");
             key = Microsoft.Win32.Registry.ClassesRoot.CreateSubKey(FileName);
             key.SetValue("", Name);
             System.Windows.Forms.MessageBox.Show("关联成功", "操作结果");
 
         }
         public static void UnAssociation(string Name = "War3-Mg", string FileName = ".w3x") {
-            Microsoft.Win32.Registry.ClassesRoot.DeleteSubKeyTree(Name);
-            Microsoft.Win32.Registry.ClassesRoot.DeleteSubKeyTree(FileName);
+            Microsoft.Win32.Registry.ClassesRoot.DeleteSubKeyTree(Name, false);
+            Microsoft.Win32.Registry.ClassesRoot.DeleteSubKeyTree(FileName, false);
             System.Windows.Forms.MessageBox.Show("取消关联成功", "操作结果");
         }
     }

@@ -340,7 +340,7 @@ namespace War3
         /// <param name="m">对监听的代码</param>
         /// <param name="f">附加到c字符串库</param>
         /// <param name="g">监听前执行的代码(触发器代码)</param>
-        public void Injection(string m, string f, string g, string name="Mg")
+        public bool Injection(string m, string f, string g, string name="Mg")
         {
             m=m.Replace("\r","");
             f=f.Replace("\r", ""); 
@@ -355,7 +355,7 @@ endfunction";
             }
 
 
-            J = J.Insert(4+4, g + "\n");
+            J = J.Insert(J.IndexOf("globals\n") + 4+4, g + "\n");
             int index = 0;
             index = J.IndexOf("function InitCustomTriggers takes nothing returns nothing");
             index = index + "function InitCustomTriggers takes nothing returns nothing".Length + "\n".Length;
@@ -366,12 +366,14 @@ endfunction";
             J = J.Insert(index, f + "\n");
             
 
+            bool saved;
             using (SFmpq MPQ = new SFmpq(w3xPath))
             {
                 byte[] buffer = File.ReadAllBytes(Application.StartupPath + @"\war3map.j");
-                MPQ.AddFileBuffer(Encoding.UTF8.GetBytes(J), JPath);
+                saved = MPQ.AddFileBuffer(Encoding.UTF8.GetBytes(J), JPath);
             }
             J = "";
+            return saved;
             
         }
         
@@ -503,7 +505,7 @@ endfunction";
         /// <summary>
         /// 指定行号打开war3map.j
         /// </summary>
-        public void StartEverEdit(int line = 0)
+        public bool StartEverEdit(int line = 0)
         {
             Console.WriteLine("打开war3map.j");
             J = GetJ();
@@ -527,11 +529,16 @@ endfunction";
                     using (SFmpq MPQ = new SFmpq(w3xPath))
                     {
                         byte[] buffer = File.ReadAllBytes(Application.StartupPath + @"\war3map.j");
-                        MPQ.AddFileBuffer(buffer, JPath);
+                        return MPQ.AddFileBuffer(buffer, JPath);
                     }
                 }
             }
-            catch { }
+            catch
+            {
+                Console.WriteLine("打开war3map.j失败");
+                return false;
+            }
+            return true;
         }
 
 
@@ -552,7 +559,7 @@ endfunction";
         /// <param name="text"></param>
         static string Escape(string text)
         {
-            Regex reg = new Regex(@"([\[\]])");
+            Regex reg = new Regex(@"([\\\[\]().*+?^$|{}])");
             return reg.Replace(text,@"\$1");
         }
 

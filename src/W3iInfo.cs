@@ -68,7 +68,7 @@ namespace War3
             string str = string.Format("建图时地图名：{0}\r\n", Name);
             str += string.Format("建议玩家：{0}\r\n", SuggestedPlayer);
             str += string.Format("作者：{0}\r\n", Author);
-            str += string.Format("说明：{0}\r\n", LoadingDescription);
+            str += string.Format("说明：{0}\r\n", Description);
             return str;
         }
     }

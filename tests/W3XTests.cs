@@ -82,7 +82,7 @@ namespace War3.Tests
         public void GetPasswordFunctionCodeFindsActionAndLine()
         {
             JassCodeInfo code = new W3X(Copy()).GetPasswordFunctionCode("gg_trg_Secret");
-            Assert.Equal(11, code.Line);
+            Assert.Equal(12, code.Line);
             Assert.Equal("call SetPlayerState(GetTriggerPlayer(), PLAYER_STATE_RESOURCE_LUMBER, 99999)", code.Code);
         }
 
@@ -91,23 +91,23 @@ namespace War3.Tests
         {
             W3X w3x = new W3X(Copy());
             JassCodeInfo[] lines = w3x.GetFunction(new Regex(@"call TriggerAddAction\(gg_trg_God"));
-            Assert.Equal(22, lines.Single().Line);
+            Assert.Equal(23, lines.Single().Line);
             Assert.Equal("call TriggerAddAction(gg_trg_God, function Trig_God_Actions)", lines[0].Code);
             JassCodeInfo[] codes = w3x.GetFunction(new Regex(@"call (?<code>\w+)\(Get"), false);
             Assert.Equal(new[] { "SetPlayerState", "DisplayTextToPlayer" }, codes.Select(c => c.Code));
-            Assert.Equal(new[] { 8, 16 }, codes.Select(c => c.Line));
+            Assert.Equal(new[] { 9, 17 }, codes.Select(c => c.Line));
         }
 
         [Fact]
         public void InjectionSavesCodeIntoMapAndCompactShrinksIt()
         {
             string path = Copy();
-            new W3X(path).Injection("call InitTrig_Mg()", "function InitTrig_Mg takes nothing returns nothing\r\nendfunction", "trigger gg_trg_Mg = null");
+            Assert.True(new W3X(path).Injection("call InitTrig_Mg()", "function InitTrig_Mg takes nothing returns nothing\r\nendfunction", "trigger gg_trg_Mg = null"));
             W3X w3x = new W3X(path);
-            Assert.Equal(2, w3x.GetFunction(new Regex("^trigger gg_trg_Mg = null$")).Single().Line);
-            Assert.Equal(38, w3x.GetFunction(new Regex("^function InitTrig_Mg takes")).Single().Line);
-            Assert.Equal(41, w3x.GetFunction(new Regex("^call InitTrig_Mg\\(\\)$")).Single().Line);
-            Assert.Equal(8, w3x.GetPasswordFunctionCode("gg_trg_God").Line);
+            Assert.Equal(3, w3x.GetFunction(new Regex("^trigger gg_trg_Mg = null$")).Single().Line);
+            Assert.Equal(39, w3x.GetFunction(new Regex("^function InitTrig_Mg takes")).Single().Line);
+            Assert.Equal(42, w3x.GetFunction(new Regex("^call InitTrig_Mg\\(\\)$")).Single().Line);
+            Assert.Equal(9, w3x.GetPasswordFunctionCode("gg_trg_God").Line);
 
             long size = new FileInfo(path).Length;
             Assert.True(w3x.CompactArchive());
@@ -121,13 +121,14 @@ namespace War3.Tests
         public void StartEverEditSavesOnlyChangedFile()
         {
             string path = Copy();
+            Assert.False(new W3X(path).StartEverEdit(1));
             string editor = Path.Combine(Path.GetDirectoryName(path), "edit.sh");
             File.WriteAllText(editor, "#!/bin/sh\nsed -i \"${1#+}s|^|// 已编辑 |\" \"$2\"\n");
             Environment.SetEnvironmentVariable("PATH", Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "everedit") + ":" + Environment.GetEnvironmentVariable("PATH"));
             Environment.SetEnvironmentVariable("EDITOR", "sh " + editor);
             W3X w3x = new W3X(path);
-            w3x.StartEverEdit(w3x.GetPasswordFunctionCode("gg_trg_God").Line);
-            Assert.Equal(7, new W3X(path).GetFunction(new Regex("^// 已编辑 function Trig_God_Actions")).Single().Line);
+            Assert.True(w3x.StartEverEdit(w3x.GetPasswordFunctionCode("gg_trg_God").Line));
+            Assert.Equal(8, new W3X(path).GetFunction(new Regex("^// 已编辑 function Trig_God_Actions")).Single().Line);
 
             byte[] before = File.ReadAllBytes(path);
             Environment.SetEnvironmentVariable("EDITOR", "true");
@@ -191,7 +192,8 @@ namespace War3.Tests
             timer.Start();
             Tool.Association();
             Assert.Equal("War3-Mg", Registry.ClassesRoot.OpenSubKey(".w3x").GetValue(""));
-            Assert.Equal(Application.ExecutablePath + " \"%1\"", Registry.ClassesRoot.OpenSubKey(@"War3-Mg\shell\open\command").GetValue(""));
+            Assert.Equal("\"" + Application.ExecutablePath + "\" \"%1\"", Registry.ClassesRoot.OpenSubKey(@"War3-Mg\shell\open\command").GetValue(""));
+            Tool.UnAssociation();
             Tool.UnAssociation();
             timer.Stop();
             Assert.Null(Registry.ClassesRoot.OpenSubKey(".w3x"));
