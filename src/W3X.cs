@@ -355,7 +355,7 @@ endfunction";
             }
 
 
-            J = J.Insert(J.IndexOf("globals\n") + 4+4, g + "\n");
+            J = J.Insert(J.IndexOf("globals\n") + "globals\n".Length, g + "\n");
             int index = 0;
             index = J.IndexOf("function InitCustomTriggers takes nothing returns nothing");
             index = index + "function InitCustomTriggers takes nothing returns nothing".Length + "\n".Length;
