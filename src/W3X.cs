@@ -149,10 +149,10 @@ namespace War3
             string War3Path;//War3安装位置
             try
             {
-                RegistryKey HKLM;//HKEY_LOCAL_MACHINE
+                RegistryKey HKCU;//HKEY_CURRENT_USER
                 RegistryKey Key;//War3子健
-                HKLM = Registry.CurrentUser;//本机使用 Registry.LocalMachine
-                Key = HKLM.OpenSubKey(@"SOFTWARE\Blizzard Entertainment\Warcraft III\", true);
+                HKCU = Registry.CurrentUser;//本机使用 Registry.LocalMachine
+                Key = HKCU.OpenSubKey(@"SOFTWARE\Blizzard Entertainment\Warcraft III\", true);
                 War3Path = (string)Key.GetValue("InstallPath");
             }
             catch
@@ -260,7 +260,7 @@ namespace War3
         public bool SetMaspName(string name)
         {
             //初始化缓存块
-            byte[] buffer0 = new byte[6];
+            byte[] afterName = new byte[6];
 
             //写入原数据为待写入的字符大小
             using (FileStream stream = new FileStream(w3xPath, FileMode.Open, FileAccess.ReadWrite))
@@ -273,7 +273,7 @@ namespace War3
 
                 //到指定位置缓存为需要写入的大小
                 stream.Position = nameIndex + 8;
-                stream.Read(buffer0, 0, 6);
+                stream.Read(afterName, 0, 6);
 
                 stream.Position = 8;
 
@@ -287,7 +287,7 @@ namespace War3
                 byte[] buffer = Encoding.UTF8.GetBytes(name);
                 stream.Position = 8;//w3x
                 stream.Write(buffer, 0, buffer.Length);
-                stream.Write(buffer0, 0, 6);
+                stream.Write(afterName, 0, 6);
             }
             return true;
         }
@@ -318,11 +318,11 @@ namespace War3
             try
             {
 
-                RegistryKey HKLM;//HKEY_LOCAL_MACHINE
+                RegistryKey HKCU;//HKEY_CURRENT_USER
                 RegistryKey Key;//War3子健
-                HKLM = Registry.CurrentUser;//本机使用 Registry.LocalMachine
+                HKCU = Registry.CurrentUser;//本机使用 Registry.LocalMachine
                 //浏览器路径
-                Key = HKLM.OpenSubKey(@"SOFTWARE\Blizzard Entertainment\Warcraft III\Map", true);
+                Key = HKCU.OpenSubKey(@"SOFTWARE\Blizzard Entertainment\Warcraft III\Map", true);
                 
                 //写入开始地图路径
                 Key.SetValue("lan_V1", @"Maps\Mg\" + FI.Name);
@@ -384,19 +384,19 @@ endfunction";
         {
 
             Regex FindPass = new Regex(@"TriggerRegisterPlayerChatEvent\(([^,]+),([^,]+),([^,]+),(.+)\)");
-            var PassFal = FindPass.Matches(J);
+            var PassMatches = FindPass.Matches(J);
             List<PasswordInfo> PassValue = new List<PasswordInfo>();
-            for (int i = 0; i < PassFal.Count; i++)
+            for (int i = 0; i < PassMatches.Count; i++)
             {
-                var password = PassFal[i].Groups[3].Value.Trim();
-                var funmath = PassFal[i].Groups[1].Value.Trim();
+                var password = PassMatches[i].Groups[3].Value.Trim();
+                var functionName = PassMatches[i].Groups[1].Value.Trim();
                 if (password == "" || password == @"""YDWE Version""") { continue; }
 
                 //有引号则脱引号
-                Regex FindPass1 = new Regex(@"^""(.*)""$");
-                if (FindPass1.IsMatch(password))
+                Regex FindQuotes = new Regex(@"^""(.*)""$");
+                if (FindQuotes.IsMatch(password))
                 {
-                    password = FindPass1.Match(password).Groups[1].Value;
+                    password = FindQuotes.Match(password).Groups[1].Value;
                 }
                 //去重
                 if (PassValue.FindIndex(value => value.Password == password) == -1)
@@ -407,14 +407,14 @@ endfunction";
                     {
                         PassValue.Add(new PasswordInfo {
                             Password = "隐藏监听代码",
-                            functionNmae= funmath });
+                            functionNmae= functionName });
                     }
                     else
                     {
                         PassValue.Add(new PasswordInfo
                         {
                             Password = password,
-                            functionNmae = funmath
+                            functionNmae = functionName
                         });
                     }
                 }
@@ -474,14 +474,14 @@ endfunction";
 
             for (int i = 0; i < lineText.Length; i++)
             {
-                Match F6 = reg.Match(lineText[i]);
-                if (F6.Success)
+                Match match = reg.Match(lineText[i]);
+                if (match.Success)
                 {
 
                     string text;
                     if (!line)
                     {
-                        text = F6.Groups["code"].Value;
+                        text = match.Groups["code"].Value;
                     }
                     else
                     {
@@ -515,14 +515,14 @@ endfunction";
             startInfo.FileName = @"EverEdit.exe";
             string path = Application.StartupPath + @"\war3map.j";
 
-            DateTime File1 = System.IO.File.GetLastWriteTime(path);
+            DateTime lastWriteTime = System.IO.File.GetLastWriteTime(path);
             startInfo.Arguments = @"-n" + line + @" -e65001 """ + path + "\"";
             try
             {
                 process = System.Diagnostics.Process.Start(startInfo);
                 process.WaitForExit();
 
-                if (File1 != System.IO.File.GetLastWriteTime(path))
+                if (lastWriteTime != System.IO.File.GetLastWriteTime(path))
                 {
                     Console.WriteLine("文件已修改");
                     Console.WriteLine("保存war3map.j");
