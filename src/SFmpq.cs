@@ -9,21 +9,21 @@ namespace War3
         static extern int MpqOpenArchiveForUpdate(string FileName, int dwFlags, int dwMaximumFilesInArchive);
 
         [System.Runtime.InteropServices.DllImport("SFmpq.dll", EntryPoint = "MpqCloseUpdatedArchive")]
-        static extern int MpqCloseUpdatedArchive(int hWnd, int Null);
+        static extern int MpqCloseUpdatedArchive(int hMPQ, int dwReserved);
 
 
         [System.Runtime.InteropServices.DllImport("SFmpq.dll", EntryPoint = "MpqAddFileToArchiveEx")]
-        static extern int MpqAddFileToArchiveEx(int hWnd, string 替换的文件, string 被替换的文件, int Code197121, int Code2, int Code9);
+        static extern int MpqAddFileToArchiveEx(int hMPQ, string 替换的文件, string 被替换的文件, int dwFlags, int dwCompressionType, int dwCompressLevel);
 
         [System.Runtime.InteropServices.DllImport("SFmpq.dll", EntryPoint = "MpqAddFileFromBufferEx")]
-        static extern bool MpqAddFileFromBufferEx(int hWnd, [System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.LPArray)]byte[] buffer, int dwLength, string 被替换的文件, int Code197121, int Code2, int Code9);
+        static extern bool MpqAddFileFromBufferEx(int hMPQ, [System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.LPArray)]byte[] buffer, int dwLength, string 被替换的文件, int dwFlags, int dwCompressionType, int dwCompressLevel);
         
         [System.Runtime.InteropServices.DllImport("SFmpq.dll", EntryPoint = "MpqCompactArchive")]
-        static extern bool MpqCompactArchive(int hWnd);
+        static extern bool MpqCompactArchive(int hMPQ);
 
 
         [System.Runtime.InteropServices.DllImport("SFmpq.dll", EntryPoint = "#29")]
-        static extern int MpqDeleteFileWithLocale(int hWnd, string Path, int Null);
+        static extern int MpqDeleteFileWithLocale(int hMPQ, string Path, int nLocale);
 
         protected int mpqHandle = 0;
 
