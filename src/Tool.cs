@@ -15,7 +15,6 @@ namespace War3
 
 
         public static bool GetUAC(string Arguments) {
-            WindowsPrincipal wp = new WindowsPrincipal(WindowsIdentity.GetCurrent());
             System.Diagnostics.ProcessStartInfo processStartInfo = new System.Diagnostics.ProcessStartInfo();
             processStartInfo.WorkingDirectory = System.Windows.Forms.Application.StartupPath;
             processStartInfo.Verb = "runas";

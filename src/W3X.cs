@@ -174,7 +174,7 @@ namespace War3
         {
             string buffer = "";
             string name = "war3map.j";
-            //0 选择优先顺序
+            //选择优先顺序
             using (Storm MPQ = new Storm(w3xPath))
             {
                 if (!MPQ.IsFile(name))
@@ -268,16 +268,16 @@ namespace War3
 
                 var buffer = new byte[200];
                 stream.Position = 8;       //w3x
-                stream.Read(buffer, 0, 200);
+                stream.Read(buffer, 0, buffer.Length);
                 var nameIndex = buffer.IndexOf(new byte[] { 0 });
 
                 //到指定位置缓存为需要写入的大小
                 stream.Position = nameIndex + 8;
-                stream.Read(afterName, 0, 6);
+                stream.Read(afterName, 0, afterName.Length);
 
                 stream.Position = 8;
 
-                buffer = new byte[nameIndex + 6];
+                buffer = new byte[nameIndex + afterName.Length];
                 stream.Write(buffer, 0, buffer.Length);
             }
 
@@ -287,7 +287,7 @@ namespace War3
                 byte[] buffer = Encoding.UTF8.GetBytes(name);
                 stream.Position = 8;//w3x
                 stream.Write(buffer, 0, buffer.Length);
-                stream.Write(afterName, 0, 6);
+                stream.Write(afterName, 0, afterName.Length);
             }
             return true;
         }
@@ -299,7 +299,7 @@ namespace War3
         public bool Install()
         {
             FileInfo FI = new FileInfo(w3xPath);
-            string path = GetWar3Path(); ;
+            string path = GetWar3Path();
 
             if (path == "") { return false; } 
 
@@ -356,8 +356,7 @@ endfunction";
 
 
             J = J.Insert(J.IndexOf("globals\n") + "globals\n".Length, g + "\n");
-            int index = 0;
-            index = J.IndexOf("function InitCustomTriggers takes nothing returns nothing");
+            int index = J.IndexOf("function InitCustomTriggers takes nothing returns nothing");
             index = index + "function InitCustomTriggers takes nothing returns nothing".Length + "\n".Length;
 
             J = J.Insert(index, m + "\n");
